@@ -65,7 +65,7 @@ namespace Microsoft.Xna.Framework
     // Row vectors, right-handed, as in XNA: v * World * View * Projection.
     public struct Matrix
     {
-        public float M11, M12, M13, M14, M21, M22, M23, M24, M31, M32, M33, M34, M41, M42, M43, M44;
+        internal float M11, M12, M13, M14, M21, M22, M23, M24, M31, M32, M33, M34, M41, M42, M43, M44;
 
         float[] Cells { get { return new[] { M11, M12, M13, M14, M21, M22, M23, M24, M31, M32, M33, M34, M41, M42, M43, M44 }; } }
 
@@ -207,6 +207,7 @@ namespace Microsoft.Xna.Framework
         public DrawableGameComponent(Game game) : base(game) { }
 
         public override void Initialize() { LoadGraphicsContent(true); }
+        internal void Unload() { UnloadGraphicsContent(true); }
         protected virtual void LoadGraphicsContent(bool loadAllContent) { }
         protected virtual void UnloadGraphicsContent(bool unloadAllContent) { }
         public virtual void Draw(GameTime gameTime) { }
@@ -244,7 +245,7 @@ namespace Microsoft.Xna.Framework
         public GameServiceContainer Services { get; } = new GameServiceContainer();
         public GameComponentCollection Components { get; } = new GameComponentCollection();
 
-        // Opens the 800x600 window and runs the game in it, about 60 frames a second, until Exit.
+        // Opens the 800x600 window and runs the game in it, about 60 frames a second, until Exit; then unloads the graphics content.
         public void Run()
         {
             GraphicsDevice device = ((IGraphicsDeviceService)Services.GetService(typeof(IGraphicsDeviceService))).GraphicsDevice;
@@ -272,6 +273,8 @@ namespace Microsoft.Xna.Framework
                     Thread.Sleep(Math.Max(0, 16 - (int)(clock.Elapsed - now).TotalMilliseconds));
                 }
                 UnloadGraphicsContent(true);
+                foreach (DrawableGameComponent component in Components.OfType<DrawableGameComponent>().ToArray())
+                    component.Unload();
             }
         }
 

@@ -15,7 +15,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public enum PrimitiveType { LineList, TriangleList }
     public enum CullMode { None, CullCounterClockwiseFace }
-    public enum TextureAddressMode { Wrap, Clamp }
+    public enum TextureAddressMode { Clamp }
     public enum ResourceUsage { None }
     public enum ResourceManagementMode { Automatic }
     public enum SpriteEffects { None }

@@ -162,15 +162,19 @@ namespace MissileSwarm.Tests
             Game1 game = new Game1();
             Func<System.Drawing.Color, bool> yellow = c => c.R > 200 && c.G > 200 && c.B < 80, purple = c => c.R > 100 && c.G < 40 && c.B > 100;
             int[] yellows = new int[3], purples = new int[3];
+            System.Reflection.FieldInfo buffer = typeof(DebugLine).GetField("m_VertexBuffer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            VertexBuffer first = null;
             Play.Run(game, frame =>
             {
+                if (frame == 3)
+                    first = (VertexBuffer)buffer.GetValue(null);
                 if (frame > 2)
                 {
                     yellows[frame - 3] = Play.Count(game, Play.Screen, yellow);
                     purples[frame - 3] = Play.Count(game, Play.Screen, purple);
                 }
                 DebugLine.Visible = frame != 4;
-                if (frame == 2 || frame == 4)
+                if (frame == 2 || frame == 4 || frame == 5)
                 {
                     Vector3 ship = game.Components.OfType<PlayerShip>().First().Position;
                     DebugLine.Draw(ship + new Vector3(-3000, 0, 0), ship + new Vector3(3000, 0, 0), Color.Yellow);
@@ -181,6 +185,7 @@ namespace MissileSwarm.Tests
             Assert.True(yellows[0] > 100 && purples[0] > 100, "drawn");
             Assert.Equal(0, yellows[1] + purples[1]);
             Assert.Equal(0, yellows[2] + purples[2]);
+            Assert.True(first.IsDisposed && !((VertexBuffer)buffer.GetValue(null)).IsDisposed, "the previous frame's vertex buffer is released");
         }
 
         [Fact]

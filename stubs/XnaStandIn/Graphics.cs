@@ -139,10 +139,12 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public class VertexBuffer
+    public class VertexBuffer : IDisposable
     {
         public VertexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes, ResourceUsage usage, ResourceManagementMode resourceManagementMode) { }
         public void SetData<T>(T[] data) { }
+        public bool IsDisposed { get; private set; }
+        public void Dispose() { IsDisposed = true; }
     }
 
     public class Texture2D { }

@@ -100,6 +100,8 @@ namespace PrototypeHelperLibrary
                         count++;
                     }
 
+                    if (m_VertexBuffer != null)
+                        m_VertexBuffer.Dispose();
                     m_VertexBuffer = new VertexBuffer(graphics.GraphicsDevice, VertexPositionColor.SizeInBytes * m_PointList.Length, ResourceUsage.None, ResourceManagementMode.Automatic);
                     m_VertexBuffer.SetData<VertexPositionColor>(m_PointList);
 

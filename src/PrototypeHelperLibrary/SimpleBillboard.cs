@@ -187,30 +187,30 @@ namespace PrototypeHelperLibrary
                 // テクスチャ座標を算出
                 graphicsDevice.VertexDeclaration = m_VertexDeclaration;
 
-                Vector3 _P = Vector3.Zero;//モデルの中心
+                Vector3 center = Vector3.Zero;//モデルの中心
 
                 //(バンパーの左下)
-                m_Vertices[0].Position.X = _P.X - m_Dimensions.X / 2;
-                m_Vertices[0].Position.Y = _P.Y - m_Dimensions.Y / 2;
-                m_Vertices[0].Position.Z = _P.Z;
+                m_Vertices[0].Position.X = center.X - m_Dimensions.X / 2;
+                m_Vertices[0].Position.Y = center.Y - m_Dimensions.Y / 2;
+                m_Vertices[0].Position.Z = center.Z;
                 m_Vertices[0].TextureCoordinate.X = m_NormalizedDimensions.X * m_PatternIndex.X             + m_NormalizedDimensions.X;
                 m_Vertices[0].TextureCoordinate.Y = m_NormalizedDimensions.Y * m_PatternIndex.Y             + m_NormalizedDimensions.Y;
 				//(バンパーの右下)
-                m_Vertices[1].Position.X = _P.X + m_Dimensions.X / 2;
-                m_Vertices[1].Position.Y = _P.Y - m_Dimensions.Y / 2;
-                m_Vertices[1].Position.Z = _P.Z;
+                m_Vertices[1].Position.X = center.X + m_Dimensions.X / 2;
+                m_Vertices[1].Position.Y = center.Y - m_Dimensions.Y / 2;
+                m_Vertices[1].Position.Z = center.Z;
                 m_Vertices[1].TextureCoordinate.X = m_NormalizedDimensions.X * m_PatternIndex.X;
                 m_Vertices[1].TextureCoordinate.Y = m_NormalizedDimensions.Y * m_PatternIndex.Y             + m_NormalizedDimensions.Y;
                 //(バンパーの右上)
-                m_Vertices[2].Position.X = _P.X + m_Dimensions.X / 2;
-                m_Vertices[2].Position.Y = _P.Y + m_Dimensions.Y / 2;
-                m_Vertices[2].Position.Z = _P.Z;
+                m_Vertices[2].Position.X = center.X + m_Dimensions.X / 2;
+                m_Vertices[2].Position.Y = center.Y + m_Dimensions.Y / 2;
+                m_Vertices[2].Position.Z = center.Z;
                 m_Vertices[2].TextureCoordinate.X = m_NormalizedDimensions.X * m_PatternIndex.X;
                 m_Vertices[2].TextureCoordinate.Y = m_NormalizedDimensions.Y * m_PatternIndex.Y;
                 //(バンパーの左上)
-                m_Vertices[3].Position.X = _P.X - m_Dimensions.X / 2;
-                m_Vertices[3].Position.Y = _P.Y + m_Dimensions.Y / 2;
-                m_Vertices[3].Position.Z = _P.Z;
+                m_Vertices[3].Position.X = center.X - m_Dimensions.X / 2;
+                m_Vertices[3].Position.Y = center.Y + m_Dimensions.Y / 2;
+                m_Vertices[3].Position.Z = center.Z;
                 m_Vertices[3].TextureCoordinate.X = m_NormalizedDimensions.X * m_PatternIndex.X             + m_NormalizedDimensions.X;
                 m_Vertices[3].TextureCoordinate.Y = m_NormalizedDimensions.Y * m_PatternIndex.Y;
 

@@ -48,8 +48,8 @@ namespace MissileSwarmDodgingPrototype.World
         {
             Vector3 steeringForce = steeringVector;
             steeringForce = Truncate(steeringForce, m_MaxForce);
-            Vector3 accelleration = steeringForce / m_Mass;
-            m_Velocity += accelleration;
+            Vector3 acceleration = steeringForce / m_Mass;
+            m_Velocity += acceleration;
             m_Velocity = Truncate(m_Velocity, m_MaxSpeed);
         }
         public override void Update(GameTime gameTime)

@@ -21,7 +21,7 @@ namespace MissileSwarmDodgingPrototype.World
         protected SimpleBillboard m_StatusIndicator;
         protected float m_StartDistance;
         protected int m_CurrentFrame;
-        protected float m_ElapsedMillieconds;
+        protected float m_ElapsedMilliseconds;
         public MissileDodgeIndicator(Game game, PlayerShip playerShip, SeekerMissile missile, SEEKER_LIST direction)
             : base(game)
         {
@@ -92,10 +92,10 @@ namespace MissileSwarmDodgingPrototype.World
             }
             else
             {
-                m_ElapsedMillieconds += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
-                if (m_ElapsedMillieconds > 64)
+                m_ElapsedMilliseconds += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+                if (m_ElapsedMilliseconds > 64)
                 {
-                    m_ElapsedMillieconds -= (float)(64.0f);
+                    m_ElapsedMilliseconds -= (float)(64.0f);
                     m_CurrentFrame = (m_CurrentFrame == 1) ? 0 : 1;
                 }
                 m_StatusIndicator.PatternX = m_CurrentFrame;

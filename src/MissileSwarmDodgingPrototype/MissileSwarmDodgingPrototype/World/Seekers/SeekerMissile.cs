@@ -77,14 +77,14 @@ namespace MissileSwarmDodgingPrototype.World
                 }
             }
 
-            float elapsedSeconds = (float)gameTime.TotalGameTime.TotalSeconds;
+            float totalSeconds = (float)gameTime.TotalGameTime.TotalSeconds;
             float elapsedFromLastFrame = (float)gameTime.ElapsedGameTime.TotalSeconds;
             m_LifeTime -= elapsedFromLastFrame;
 
             // Draw Trace
-            if (elapsedSeconds - m_LastPointTime > m_SecondsPerPoint)
+            if (totalSeconds - m_LastPointTime > m_SecondsPerPoint)
             {
-                m_LastPointTime = elapsedSeconds;
+                m_LastPointTime = totalSeconds;
                 m_OldPositionList.Insert(0, m_Position);
             }
             Vector3 prevPos = m_Position;            

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
@@ -108,7 +107,7 @@ namespace PrototypeHelperLibrary
                     m_LineListIndices = new short[m_LineList.Count * 2];
                     for (int i = 0; i < m_LineList.Count * 2; i++)
                     {
-                        m_LineListIndices[i] = (short)(i);
+                        m_LineListIndices[i] = (short)i;
                     }                    
                
                     m_BasicEffect.Begin();

@@ -118,7 +118,7 @@ namespace MissileSwarmDodgingPrototype
 
                 playerModel.Model.LoadModel(content, @"Content\Models\p1_wedge");
             }
-            aspectRatio = (float)graphics.GraphicsDevice.Viewport.Width / (float)graphics.GraphicsDevice.Viewport.Height;
+            aspectRatio = (float)graphics.GraphicsDevice.Viewport.Width / graphics.GraphicsDevice.Viewport.Height;
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace MissileSwarmDodgingPrototype
             PrototypeHelperLibrary.DebugText.Output("Launched Missile Count : {0}\n", World.SeekerMissile.LaunchCount);
             PrototypeHelperLibrary.DebugText.Output("Active Missile Count    : {0}\n", World.SeekerMissile.ActiveCount);
             PrototypeHelperLibrary.DebugText.Output("Hit Count               : {0}\n", playerModel.HitCount);
-            PrototypeHelperLibrary.DebugText.Output("Hit %                   : {0}%\n", World.SeekerMissile.LaunchCount > 0 ? 100 * ((float)playerModel.HitCount / (float)World.SeekerMissile.LaunchCount) : 0);
+            PrototypeHelperLibrary.DebugText.Output("Hit %                   : {0}%\n", World.SeekerMissile.LaunchCount > 0 ? 100 * ((float)playerModel.HitCount / World.SeekerMissile.LaunchCount) : 0);
             PrototypeHelperLibrary.DebugText.Output("Failed dodges           : {0}\n", playerModel.FailedDodge);
 
             if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed || Keyboard.GetState().IsKeyDown(Keys.Escape))
@@ -179,10 +179,7 @@ namespace MissileSwarmDodgingPrototype
                 lastLaunchTime = gameTime.TotalGameTime.TotalSeconds;
             }
 
-            
-            {
-                base.Update(gameTime);
-            }
+            base.Update(gameTime);
         }
 
         /// <summary>

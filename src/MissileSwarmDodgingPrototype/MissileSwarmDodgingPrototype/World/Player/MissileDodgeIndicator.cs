@@ -33,16 +33,16 @@ namespace MissileSwarmDodgingPrototype.World
             switch (direction)
             {
                 case SEEKER_LIST.UP:
-                    m_StatusIndicator.LoadTexture(((MissileSwarmDodgingPrototype.Game1)(game)).Content, "Content\\Billboard\\arrow_up", 0.5f, 0.5f);
+                    m_StatusIndicator.LoadTexture(((Game1)game).Content, "Content\\Billboard\\arrow_up", 0.5f, 0.5f);
                     break;
                 case SEEKER_LIST.DOWN:
-                    m_StatusIndicator.LoadTexture(((MissileSwarmDodgingPrototype.Game1)(game)).Content, "Content\\Billboard\\arrow_down", 0.5f, 0.5f);
+                    m_StatusIndicator.LoadTexture(((Game1)game).Content, "Content\\Billboard\\arrow_down", 0.5f, 0.5f);
                     break;
                 case SEEKER_LIST.LEFT:
-                    m_StatusIndicator.LoadTexture(((MissileSwarmDodgingPrototype.Game1)(game)).Content, "Content\\Billboard\\arrow_left", 0.5f, 0.5f);
+                    m_StatusIndicator.LoadTexture(((Game1)game).Content, "Content\\Billboard\\arrow_left", 0.5f, 0.5f);
                     break;
                 case SEEKER_LIST.RIGHT:
-                    m_StatusIndicator.LoadTexture(((MissileSwarmDodgingPrototype.Game1)(game)).Content, "Content\\Billboard\\arrow_right", 0.5f, 0.5f);
+                    m_StatusIndicator.LoadTexture(((Game1)game).Content, "Content\\Billboard\\arrow_right", 0.5f, 0.5f);
                     break;
             }
             m_StatusIndicator.Dimensions = new Vector2(600, 600);
@@ -95,7 +95,7 @@ namespace MissileSwarmDodgingPrototype.World
                 m_ElapsedMilliseconds += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (m_ElapsedMilliseconds > 64)
                 {
-                    m_ElapsedMilliseconds -= (float)(64.0f);
+                    m_ElapsedMilliseconds -= 64.0f;
                     m_CurrentFrame = (m_CurrentFrame == 1) ? 0 : 1;
                 }
                 m_StatusIndicator.PatternX = m_CurrentFrame;

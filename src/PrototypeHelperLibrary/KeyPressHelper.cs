@@ -8,7 +8,7 @@ namespace PrototypeHelperLibrary
 
     public class KeyPressHelper : GameComponent
     {
-        // 押す目全を決めておく変数
+        // 押すキーを決めておく変数
         protected Keys m_Key;
         
         // 現在キーが押されているか？の判別、ゲーム起動時は押されていない状態から開始する。
@@ -32,13 +32,13 @@ namespace PrototypeHelperLibrary
         {
             KeyboardState kb = Keyboard.GetState();
 
-            // 押す目前のキーが押されている間
+            // 押すキーが押された時
             if (kb.IsKeyDown(m_Key) && m_bKeyPressed == false)
             {
                 m_OnKeyPress();
                 m_bKeyPressed = true;
             }
-            // Keyboade.GetState().IsKeyUp(m_Key)で押されていないことを検査する。
+            // Keyboard.GetState().IsKeyUp(m_Key)で押されていないことを検査する。
             else if (Keyboard.GetState().IsKeyUp(m_Key) && m_bKeyPressed == true)
             {
                 m_bKeyPressed = false;

@@ -95,7 +95,7 @@ namespace PrototypeHelperLibrary
 
         protected override void LoadGraphicsContent(bool loadAllContent)
         {
-            // 画面クリア時に初期化するのはでＤは使用しないが、ここで初期化。
+            // 頂点宣言はアンロードのたびに破棄するので、loadAllContent に関わらずここで初期化。
             IGraphicsDeviceService graphicsDeviceService =
                 (IGraphicsDeviceService)Game.Services.GetService(typeof(IGraphicsDeviceService));
 
@@ -107,16 +107,16 @@ namespace PrototypeHelperLibrary
                 // 描画する４角形の頂点データの初期化
                 m_Vertices = new VertexPositionTexture[4];
 
-                // 右上
+                // 左下
                 m_Vertices[0] = new VertexPositionTexture(new Vector3( 0 , 0 , 0), new Vector2(1.0f, 1.0f));
 
-                // 左上
+                // 右下
                 m_Vertices[1] = new VertexPositionTexture(new Vector3( 0 , 0 , 0), new Vector2(0.0f, 1.0f));
 
-                // 左下
+                // 右上
                 m_Vertices[2] = new VertexPositionTexture(new Vector3( 0 , 0 , 0), new Vector2(0.0f, 0.0f));
 
-                // 右下
+                // 左上
                 m_Vertices[3] = new VertexPositionTexture(new Vector3(0 ,0 ,0), new Vector2(1.0f, 0.0f));
 
                 m_Indices = new short[] { 0, 1, 2, 2, 3, 0 };
@@ -187,27 +187,27 @@ namespace PrototypeHelperLibrary
                 // テクスチャ座標を算出
                 graphicsDevice.VertexDeclaration = m_VertexDeclaration;
 
-                Vector3 center = Vector3.Zero;//モデルの中心
+                Vector3 center = Vector3.Zero;//ビルボードの中心
 
-                //(バンパーの左下)
+                //(左下)
                 m_Vertices[0].Position.X = center.X - m_Dimensions.X / 2;
                 m_Vertices[0].Position.Y = center.Y - m_Dimensions.Y / 2;
                 m_Vertices[0].Position.Z = center.Z;
                 m_Vertices[0].TextureCoordinate.X = m_NormalizedDimensions.X * m_PatternIndex.X             + m_NormalizedDimensions.X;
                 m_Vertices[0].TextureCoordinate.Y = m_NormalizedDimensions.Y * m_PatternIndex.Y             + m_NormalizedDimensions.Y;
-				//(バンパーの右下)
+                //(右下)
                 m_Vertices[1].Position.X = center.X + m_Dimensions.X / 2;
                 m_Vertices[1].Position.Y = center.Y - m_Dimensions.Y / 2;
                 m_Vertices[1].Position.Z = center.Z;
                 m_Vertices[1].TextureCoordinate.X = m_NormalizedDimensions.X * m_PatternIndex.X;
                 m_Vertices[1].TextureCoordinate.Y = m_NormalizedDimensions.Y * m_PatternIndex.Y             + m_NormalizedDimensions.Y;
-                //(バンパーの右上)
+                //(右上)
                 m_Vertices[2].Position.X = center.X + m_Dimensions.X / 2;
                 m_Vertices[2].Position.Y = center.Y + m_Dimensions.Y / 2;
                 m_Vertices[2].Position.Z = center.Z;
                 m_Vertices[2].TextureCoordinate.X = m_NormalizedDimensions.X * m_PatternIndex.X;
                 m_Vertices[2].TextureCoordinate.Y = m_NormalizedDimensions.Y * m_PatternIndex.Y;
-                //(バンパーの左上)
+                //(左上)
                 m_Vertices[3].Position.X = center.X - m_Dimensions.X / 2;
                 m_Vertices[3].Position.Y = center.Y + m_Dimensions.Y / 2;
                 m_Vertices[3].Position.Z = center.Z;

@@ -13,7 +13,7 @@ using Color = Microsoft.Xna.Framework.Color;
 
 namespace MissileSwarm.Tests
 {
-    // D5, the library's jobs L1-L5, and the rules that the jobs rest on.
+    // Dodging, each of the library's parts, and the rules that they rest on.
     public class DodgingAndLibraryTests
     {
         static readonly GameTime Step = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(100));

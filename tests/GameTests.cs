@@ -8,7 +8,7 @@ using Xunit;
 
 namespace MissileSwarm.Tests
 {
-    // The jobs that both programs have: D1/M1, D2/M2, D3/M3, D4/M4, D6/M5, D7/M6, D8/M7.
+    // What both programs do: start, fly, salvos, hits, salvo size, F1 and Esc.
     public class GameTests
     {
         [Theory, InlineData("Dodging"), InlineData("Swarm")]
